@@ -257,12 +257,16 @@ namespace SimPressN5.html
                     Nature.Common.Logger.Log(Nature.Common.Logger.LEVEL.ERROR, "[" + strUserName + "]StartSimTest出错", ex.Message + "\n" + ex.StackTrace);
                     System.Threading.Thread.Sleep(2500+new Random().Next(5000));
                     // Errors from all workers are collected here under a lock, with a shared
-                    // count, for the UI to show.
+                    // count, and handed to delegateOutputError for the screen to show.
                     lock (StrError)
                     {
                         StrError.AppendLine(DateTime.Now.ToString() + "[" + strUserName + "]StartSimTest出错");
                         StrError.AppendLine(ex.Message + "\n" + ex.StackTrace);
                         ErrCount++;
+                        if (delegateOutputError != null)
+                        {
+                            delegateOutputError(StrError, ErrCount);
+                        }
                     }
                     // continue retries the login; the break below is reached only after the answer
                     // loop ends normally.
