@@ -489,6 +489,7 @@ namespace SimPressN5.html
                         jarr = (JsonArray)JsonTextParser.ParseText(subs);
                     }
                     string progress = (string)jobj.getAttribute("curProgress");
+                    nextpID = Convert.ToInt32(jobj.getAttribute("pID"));
 
                     //获取考生答题状态
                     postdata = new Dictionary<string, string>();
