@@ -46,9 +46,13 @@ namespace SimPressN5
                 SimTestWorker.NoSaveAnswer = args.Length > 7 && args[7] == "nosave";
                 names = SimTestWorker.StudentNameList;
                 if (args[0] == "exam")
+                {
                     flow = () => new SimTestWorker().StartSimTest();
+                }
                 else
+                {
                     flow = () => new SimTestWorker().StartSimTestV1();
+                }
             }
             List<Thread> threads = names.Select(n => new Thread(flow) { IsBackground = true }).ToList();
             threads.ForEach(t => t.Start());
@@ -62,11 +66,17 @@ namespace SimPressN5
         private static void ReadTimes(string[] args, ref DateTime startTime, ref DateTime endTime, ref int interval)
         {
             if (args.Length > 4)
+            {
                 startTime = DateTime.Parse(args[4]);
+            }
             if (args.Length > 5)
+            {
                 endTime = DateTime.Parse(args[5]);
+            }
             if (args.Length > 6)
+            {
                 interval = int.Parse(args[6]);
+            }
         }
     }
 }
