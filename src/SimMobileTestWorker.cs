@@ -8,8 +8,8 @@ using Nature.Common;
 namespace SimPressN5.html
 {
     /// <summary>
-    /// Drives one simulated student per instance; the Cur_* fields, the name list and the index are
-    /// static, so every worker reads and writes the same values.
+    /// Drives one simulated student per instance; the name list and the index are static, so every
+    /// worker shares them, and each worker thread keeps its own Cur_* values.
     /// </summary>
     class SimMobileTestWorker
     {
@@ -20,8 +20,11 @@ namespace SimPressN5.html
         public static string Url = string.Empty;
         public static bool NoSaveAnswer { get; set; }
 
+        [ThreadStatic]
         public static int Cur_PaperID = 0;
+        [ThreadStatic]
         public static int Cur_TestArrangeID = 0;
+        [ThreadStatic]
         public static int Cur_UserID = 0;
         public static List<string> StudentNameList = new List<string>();
         public static List<string> StudentPasswordList = new List<string>();

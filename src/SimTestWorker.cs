@@ -9,12 +9,14 @@ namespace SimPressN5.html
 {
     /// <summary>
     /// Simulates students taking an online exam; all settings and the student cursor are static, so
-    /// every worker instance shares them.
+    /// every worker instance shares them, and each worker thread keeps its own Cur_* values.
     /// </summary>
     class SimTestWorker
     {
         public static string Url = string.Empty; //训练中心Url
+        [ThreadStatic]
         public static int Cur_PaperID = 0;
+        [ThreadStatic]
         public static int Cur_TestArrangeID = 0;
         /// <summary>
         /// Filled by InitParam; each worker takes one name from here through GetNextUserName.

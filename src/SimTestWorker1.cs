@@ -10,13 +10,16 @@ namespace SimPressN5.html
 {
     /// <summary>
     /// Worker for the testonline pages: it pages back and forth through questions instead of
-    /// following a next-problem chain. Its state is static and separate from SimTestWorker's.
+    /// following a next-problem chain. Its state is static and separate from SimTestWorker's; each
+    /// worker thread keeps its own Cur_* values.
     /// </summary>
     class SimTestWorker1
     {
         public SimTestWorker1.OutputErrorInfo delegateOutputError = null;
         public static string Url = string.Empty; //训练中心Url
+        [ThreadStatic]
         public static int Cur_PaperID = 0;
+        [ThreadStatic]
         public static int Cur_TestArrangeID = 0;
         public static List<string> StudentNameList = new List<string>();            //模拟考生用户列表
         public static List<string> StudentPasswordList = new List<string>();        //模拟考生密码列表

@@ -42,10 +42,11 @@ namespace SimPressN5.html
         /// </summary>
         public static string Url=string.Empty;
         /// <summary>
-        /// Every worker overwrites these with the values it scraped, so the last writer's paper and
-        /// arrangement apply to all workers.
+        /// Each worker thread keeps the paper and arrangement it scraped in its own copy.
         /// </summary>
+        [ThreadStatic]
         public static  int Cur_PaperID=0;
+        [ThreadStatic]
         public static int Cur_TestArrangeID = 0;
         public static List<string> StudentNameList=new List<string>();//全局考生列表
         public static List<string> StudentPasswordList = new List<string>();

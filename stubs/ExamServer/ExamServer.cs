@@ -105,6 +105,8 @@ namespace ExamServer
             {
                 return "未登录";
             }
+            // A call that names a student by userID is served as that student's.
+            s = Students.Values.FirstOrDefault(x => x.UserID.ToString() == p["userID"]) ?? s;
             bool open = !s.HandedIn;
             bool testing = s.TestCreated && open;
             switch (call)
