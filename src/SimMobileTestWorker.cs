@@ -88,12 +88,13 @@ namespace SimPressN5.html
                 int index2 = 0;
                 int dLen = 0;
                 // Grows the compared prefix one character at a time. The first length at which the
-                // two names differ marks where the numeric part begins.
+                // two names differ marks where the numeric part begins; when the first name is a
+                // leading part of the last, its last character begins it.
                 for (int i = 0; i < userName1.Length; i++)
                 {
                     string s1 = userName1.Substring(0, i + 1);
                     string s2 = userName2.Substring(0, i + 1);
-                    if (s1 == s2)
+                    if (s1 == s2 && i < userName1.Length - 1)
                     {
                         continue;
                     }

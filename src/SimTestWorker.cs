@@ -87,12 +87,13 @@ namespace SimPressN5.html
                 int iEnd = 0;
                 int iLength = 0;
                 // Finds the first differing character. For "s0001" and "s0120" that is index 2, so
-                // the prefix is "s0", the width is 3, and the numbers run 1..120. The part after
+                // the prefix is "s0", the width is 3, and the numbers run 1..120. If userName1 is a
+                // leading part of userName2, its last character starts the number. The part after
                 // the prefix must parse as an integer, and userName2 must be at least as long as
                 // userName1.
                 for (var i = 0; i < userName1.Length; i++)
                 {
-                    if (userName1.Substring(0, i + 1) == userName2.Substring(0, i + 1))
+                    if (userName1.Substring(0, i + 1) == userName2.Substring(0, i + 1) && i < userName1.Length - 1)
                     {
                         continue;
                     }

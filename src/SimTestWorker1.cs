@@ -68,7 +68,7 @@ namespace SimPressN5.html
 
         /// <summary>
         /// Expands a name range the same way as SimTestWorker.InitParam: "s0001" to "s0120" gives
-        /// 120 zero-padded names sharing the prefix "s0".
+        /// 120 zero-padded names sharing the prefix "s0", and "s1" to "s12" gives s1..s12.
         /// </summary>
         public static void InitParam(string url, string userName1, string userName2)//考生区间:username1~username2
         {
@@ -86,7 +86,7 @@ namespace SimPressN5.html
                  int iLength = 0;
                  for(var i=0;i<userName1.Length;i++)
                  {
-                     if(userName1.Substring(0,i+1)==userName2.Substring(0,i+1))
+                     if(userName1.Substring(0,i+1)==userName2.Substring(0,i+1) && i<userName1.Length-1)
                      {
                          continue;
                      }

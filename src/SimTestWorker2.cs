@@ -86,8 +86,8 @@ namespace SimPressN5.html
                 {
                     // The first index where the two names differ splits them. For test08011 and
                     // test08300 that is index 6, giving prefix "test08", width 3 and the range
-                    // 11..300.
-                    if (userName1.Substring(0, i + 1) != userName2.Substring(0, i + 1))
+                    // 11..300. If userName1 is a leading part of userName2, its last index splits.
+                    if (userName1.Substring(0, i + 1) != userName2.Substring(0, i + 1) || i == userName1.Length - 1)
                     {
                         tmpUserNamePrefix = userName1.Substring(0, i);
                         StudentNameFoldLen = userName1.Substring(i).Length;

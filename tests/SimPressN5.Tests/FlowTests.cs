@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -76,6 +77,7 @@ namespace SimPressN5.Tests
             {
                 Assert.Equal(new[] { "s0008", "s0009", "s0010", "s0011", "s0012" }, range("s0008", "s0012"));
                 Assert.Equal(new[] { "s0007" }, range("s0007", "s0007"));
+                Assert.Equal(Enumerable.Range(1, 10).Select(n => "s" + n), range("s1", "s10"));
             }
         }
 
