@@ -328,9 +328,10 @@ namespace SimPressN5.html
                             retmsg = httpHelper.Post(Url + "/StudentCenter/Exam/ajax/Paper.aspx", postdata);
                             Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + strUserName + "成功交卷！");
 
-                            // Blocks this thread on console input after submitting, so the student
-                            // stops sending requests.
+                            // Blocks this thread on console input after submitting, then ends this
+                            // student's worker.
                             string end = Console.ReadLine();
+                            return;
 
                             #endregion
                         }
@@ -523,8 +524,7 @@ namespace SimPressN5.html
 
                     #region 交卷
 
-                    // After EndTime the paper is submitted again after every later answer, because
-                    // the loop keeps running.
+                    // After EndTime the paper is submitted once and the walk ends.
                     if (DateTime.Now > EndTime)
                     {
                         postdata = new Dictionary<string, string>();
@@ -540,6 +540,7 @@ namespace SimPressN5.html
                         postdata.Add("action", "markPaper");
                         retmsg = httpHelper.Post(Url + "/StudentCenter/Exam/ajax/Paper.aspx", postdata);
                         Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + strUserName + "成功交卷！");
+                        break;
                     }
                     
 

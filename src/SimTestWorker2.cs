@@ -344,9 +344,10 @@ namespace SimPressN5.html
 
 
                         Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "成功交卷！");
-                        // Blocks this thread on console input after submitting, which halts this
-                        // candidate's loop.
+                        // Blocks this thread on console input after submitting, then ends this
+                        // candidate's worker.
                         string writeline = Console.ReadLine();
+                        return;
                     }
 
 
@@ -533,8 +534,7 @@ namespace SimPressN5.html
                     Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "回答试题(" + curProgress + ")" + curProblemiD);
 
 
-                    // Unlike StartSimTest, this path keeps looping and re-submits on every later
-                    // iteration.
+                    // Like StartSimTest, the paper is submitted once; then the walk ends.
                     if (DateTime.Now > EndTime)
                     {
                         //考试时间到，交卷
@@ -556,6 +556,7 @@ namespace SimPressN5.html
                         html = http.Post(Url + "/StudentCenter/Exam/ajax/Paper.aspx", parameters);
 
                         Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "成功交卷！");
+                        break;
                     }
 
 
