@@ -490,6 +490,7 @@ namespace SimPressN5.html
                         arr1 = (JsonArray)JsonTextParser.ParseText(strArray);
                     }
                     string curProgress = (string)obj5.getAttribute("curProgress");
+                    pID = Convert.ToInt32(obj5.getAttribute("pID"));
 
 
                     api = Url + "/StudentCenter/Exam/ajax/Problem.aspx";

@@ -510,6 +510,7 @@ namespace SimPressN5.html
                     if (subs.StartsWith("["))
                         arr = (JsonArray)JsonTextParser.ParseText(subs);
                     string curProgress = (string)problemObj.getAttribute("curProgress");
+                    curProblemiD = Convert.ToInt32(problemObj.getAttribute("pID"));
 
 
                     //getAnswer
