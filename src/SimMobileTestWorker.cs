@@ -136,6 +136,10 @@ namespace SimPressN5.html
             // Taken once, before the retry loop, so every retry after an error logs in again as
             // the same student.
             string userName = GetNextUserName();
+            if (string.IsNullOrEmpty(userName))
+            {
+                return;
+            }
             while (true)
             {
                 try
@@ -570,7 +574,7 @@ namespace SimPressN5.html
 
         /// <summary>
         /// Hands out names in list order under a lock, so concurrent workers each get a different
-        /// name. Returns an empty string once the list is used up.
+        /// name. Returns an empty string once the list is used up, and that worker then ends.
         /// </summary>
         private string GetNextUserName()
         {

@@ -128,6 +128,10 @@ namespace SimPressN5.html
         public void StartSimTest()
         {
             string strUserName = GetNextUserName();
+            if (string.IsNullOrEmpty(strUserName))
+            {
+                return;
+            }
             while (true)
             {
                 try
@@ -570,7 +574,7 @@ namespace SimPressN5.html
 
         /// <summary>
         /// Hands out names in order under the list lock; returns an empty string once every name is
-        /// used, and the login then runs with an empty name.
+        /// used, and the worker then ends.
         /// </summary>
         private string GetNextUserName()
         {

@@ -113,12 +113,17 @@ namespace SimPressN5.html
         }
 
         /// <summary>
-        /// The name is taken once; after an exception the same student logs in again, and after
-        /// 1000 answers or a CreateTest failure the outer loop ends.
+        /// The name is taken once, and with no name left the worker ends; after an exception the
+        /// same student logs in again, and after 1000 answers or a CreateTest failure the outer loop
+        /// ends.
         /// </summary>
         public void StartSimTest()
         {
             string strUserName = GetNextUserName();
+            if (string.IsNullOrEmpty(strUserName))
+            {
+                return;
+            }
            
             while (true)
             {

@@ -119,8 +119,12 @@ namespace SimPressN5.html
         public void StartSimTest()
         {
             // Taken once outside the retry loop, so a retry after an error logs the same candidate
-            // in again rather than consuming a new name.
+            // in again rather than consuming a new name; with no name left the worker ends.
             string userName = GetNextUserName();
+            if (string.IsNullOrEmpty(userName))
+            {
+                return;
+            }
             while (true)
             {
                 try
@@ -584,7 +588,7 @@ namespace SimPressN5.html
 
         /// <summary>
         /// Hands out names in list order under a lock. Once the list is used up it returns an empty
-        /// string, and that empty name is still used to log in.
+        /// string, and the worker then ends.
         /// </summary>
         private string GetNextUserName()
         {
