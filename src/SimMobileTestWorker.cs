@@ -53,12 +53,11 @@ namespace SimPressN5.html
         {
             lock (Studentlist)
             {
-                // The index is advanced before it is read, so the first call returns the element
-                // at position 1.
+                // The index is advanced first, so the element read is the one it pointed at.
                 curStudentIndex++;
-                if (curStudentIndex < Studentlist.Count)
+                if (curStudentIndex <= Studentlist.Count)
                 {
-                    return Studentlist[curStudentIndex];
+                    return Studentlist[curStudentIndex - 1];
                 }
                 return -1;
             }

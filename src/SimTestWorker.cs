@@ -46,9 +46,9 @@ namespace SimPressN5.html
             lock (Studentlist)
             {
                 curStudentIndex++;
-                if (curStudentIndex < Studentlist.Count)
+                if (curStudentIndex <= Studentlist.Count)
                 {
-                    return Studentlist[curStudentIndex];
+                    return Studentlist[curStudentIndex - 1];
                 }
                 else
                 {

@@ -18,8 +18,8 @@ namespace SimPressN5.html
         public static bool NoSaveAnswer { get; set; }
 
         /// <summary>
-        /// Advances the shared index before reading it, so the slot the index pointed at is passed
-        /// over. Returns -1 once the list is exhausted.
+        /// Advances the shared index and returns the slot it pointed at. Returns -1 once the list is
+        /// exhausted.
         /// </summary>
         public static int GetNextUserID()
         {
@@ -29,8 +29,8 @@ namespace SimPressN5.html
             lock (Studentlist)
             {
                 curStudentIndex++;
-                if (curStudentIndex < Studentlist.Count)
-                    return Studentlist[curStudentIndex];
+                if (curStudentIndex <= Studentlist.Count)
+                    return Studentlist[curStudentIndex - 1];
                 else
                     return -1;
             }
