@@ -145,7 +145,7 @@ namespace SimPressN5.html
                 {
                     // A fresh generator on each attempt; it drives both the chosen answers and the
                     // pauses.
-                    Random rdm = new Random();
+                    Random rdm = new Random(Guid.NewGuid().GetHashCode());
                     Console.WriteLine("考生" + userName + "开始登陆");
                     HttpHelper http = new HttpHelper();
                     Dictionary<string, string> post = new Dictionary<string, string>();
@@ -348,7 +348,7 @@ namespace SimPressN5.html
                 {
                     Console.WriteLine("出错:" + ex.Message);
                     Logger.Log(Logger.LEVEL.ERROR, "[" + userName + "]StartSimTest出错", (ex.Message + "\n" + ex.StackTrace));
-                    int sTime = 2500 + (new Random()).Next(5000);
+                    int sTime = 2500 + (new Random(Guid.NewGuid().GetHashCode())).Next(5000);
                     Thread.Sleep(sTime);
                     continue;
                 }
@@ -366,7 +366,7 @@ namespace SimPressN5.html
         {
             try
             {
-                Random rdm = new Random();
+                Random rdm = new Random(Guid.NewGuid().GetHashCode());
                 string userName = GetNextUserName();
                 Console.WriteLine("考生" + userName + "开始登陆");
                 HttpHelper http = new HttpHelper();

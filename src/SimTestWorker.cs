@@ -136,9 +136,9 @@ namespace SimPressN5.html
             {
                 try
                 {
-                    // A new clock-seeded Random on each attempt; workers created in the same tick
-                    // can draw the same delays.
-                    Random rn = new Random();
+                    // A new Random on each attempt, seeded apart from the other workers' so they
+                    // draw different answers and delays.
+                    Random rn = new Random(Guid.NewGuid().GetHashCode());
                     Console.WriteLine("考生" + strUserName + "开始登陆");
                     HttpHelper httpHelper = new HttpHelper();
                     Dictionary<string, string> postdata = new Dictionary<string, string>();
@@ -362,7 +362,7 @@ namespace SimPressN5.html
                     // arriving at once.
                     Console.WriteLine("出错:" + ex.Message);
                     Nature.Common.Logger.Log(Nature.Common.Logger.LEVEL.ERROR, "[" + strUserName + "]StartSimTest出错", ex.Message + "\n" + ex.StackTrace);
-                    System.Threading.Thread.Sleep(2500 + new Random().Next(5000));
+                    System.Threading.Thread.Sleep(2500 + new Random(Guid.NewGuid().GetHashCode()).Next(5000));
                 }
 
             }
@@ -377,7 +377,7 @@ namespace SimPressN5.html
 
             try
             {
-                Random rn = new Random();
+                Random rn = new Random(Guid.NewGuid().GetHashCode());
                 string strUserName = GetNextUserName();
                 Console.WriteLine("考生" + strUserName + "开始登陆");
                 HttpHelper httpHelper = new HttpHelper();

@@ -130,7 +130,7 @@ namespace SimPressN5.html
                 try
                 {
 
-                    Random rn = new Random();
+                    Random rn = new Random(Guid.NewGuid().GetHashCode());
                     Console.WriteLine("考生" + strUserName + "开始登陆");
                     HttpHelper httpHelper = new HttpHelper();
                     Dictionary<string, string> postdata = new Dictionary<string, string>();
@@ -263,7 +263,7 @@ namespace SimPressN5.html
                 {
                     Console.WriteLine("出错:" + ex.Message);
                     Nature.Common.Logger.Log(Nature.Common.Logger.LEVEL.ERROR, "[" + strUserName + "]StartSimTest出错", ex.Message + "\n" + ex.StackTrace);
-                    System.Threading.Thread.Sleep(2500+new Random().Next(5000));
+                    System.Threading.Thread.Sleep(2500+new Random(Guid.NewGuid().GetHashCode()).Next(5000));
                     // Errors from all workers are collected here under a lock, with a shared
                     // count, and handed to delegateOutputError for the screen to show.
                     lock (StrError)

@@ -130,7 +130,7 @@ namespace SimPressN5.html
                 try
                 {
 
-                System.Random ra = new Random();
+                System.Random ra = new Random(Guid.NewGuid().GetHashCode());
 
                 Console.WriteLine("考生" + userName + "开始登陆");
                 HttpHelper http = new HttpHelper();
@@ -374,7 +374,7 @@ namespace SimPressN5.html
                 {
                     Console.WriteLine("出错:" + ex.Message);
                     Nature.Common.Logger.Log(Logger.LEVEL.ERROR, "[" + userName + "]StartSimTest出错", ex.Message + "\n" + ex.StackTrace);
-                    Random ra = new Random();
+                    Random ra = new Random(Guid.NewGuid().GetHashCode());
                     // Backs off 2500 to 7499 ms before the outer loop logs in again.
                     int sleepinterval = 2500 + ra.Next(5000);
                     System.Threading.Thread.Sleep(sleepinterval);
@@ -394,7 +394,7 @@ namespace SimPressN5.html
         {
             try
             {
-                Random ra = new Random();
+                Random ra = new Random(Guid.NewGuid().GetHashCode());
 
                 string userName = GetNextUserName();
                 Console.WriteLine("考生" + userName + "开始登陆");
