@@ -83,9 +83,9 @@ namespace SimPressN5.html
             else
             {
                 string prefix = string.Empty;
-                int index1 = 0;
-                int index2 = 0;
-                int dLen = 0;
+                int number1 = 0;
+                int number2 = 0;
+                int numberLength = 0;
                 // Grows the compared prefix one character at a time. The first length at which the
                 // two names differ marks where the numeric part begins; when the first name is a
                 // leading part of the last, its last character begins it.
@@ -99,29 +99,29 @@ namespace SimPressN5.html
                     }
 
                     // Example: "stu001" and "stu120" first differ at position 3, so prefix is
-                    // "stu", dLen is 3, index1 is 1 and index2 is 120. For "stu101" and "stu120"
-                    // the prefix becomes "stu1" and the numbers are 01 and 20.
+                    // "stu", numberLength is 3, number1 is 1 and number2 is 120. For "stu101" and
+                    // "stu120" the prefix becomes "stu1" and the numbers are 01 and 20.
                     prefix = userName1.Substring(0, i);
-                    dLen = userName1.Substring(i).Length;
+                    numberLength = userName1.Substring(i).Length;
                     // Throws FormatException if the part after the shared prefix is not a whole
                     // number.
-                    index1 = Convert.ToInt32(userName1.Substring(i));
-                    index2 = Convert.ToInt32(userName2.Substring(i));
+                    number1 = Convert.ToInt32(userName1.Substring(i));
+                    number2 = Convert.ToInt32(userName2.Substring(i));
                     break;
                 }
 
-                // If index1 is greater than index2, no names are added.
-                for (int i = index1; i <= index2; i++)
+                // If number1 is greater than number2, no names are added.
+                for (int i = number1; i <= number2; i++)
                 {
-                    string layOut = "";
-                    // A format of dLen zeros pads each number to the width of the first name's
-                    // suffix. With "000", 7 becomes "007", and a number wider than the format
-                    // keeps all its digits.
-                    for (int sc = 1; sc <= dLen; sc++)
+                    string numberFormat = "";
+                    // A format of numberLength zeros pads each number to the width of the first
+                    // name's suffix. With "000", 7 becomes "007", and a number wider than the
+                    // format keeps all its digits.
+                    for (int sc = 1; sc <= numberLength; sc++)
                     {
-                        layOut += "0";
+                        numberFormat += "0";
                     }
-                    StudentNameList.Add(prefix + i.ToString(layOut));
+                    StudentNameList.Add(prefix + i.ToString(numberFormat));
                 }
             }
         }
@@ -372,12 +372,12 @@ namespace SimPressN5.html
                 HttpHelper http = new HttpHelper();
                 Dictionary<string, string> post = new Dictionary<string, string>();
 
-                int UserExcelRow = 435;
+                int loginUserID = 435;
                 // The user ID sent is 435 plus the number after the first character of the name,
                 // minus one. "s005" gives 439. Names whose text after the first character is not a
                 // number throw here.
-                UserExcelRow = UserExcelRow + Convert.ToInt32(userName.Substring(1)) - 1;
-                string api = Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + UserExcelRow + "&ExamClient=3.0.1";
+                loginUserID = loginUserID + Convert.ToInt32(userName.Substring(1)) - 1;
+                string api = Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + loginUserID + "&ExamClient=3.0.1";
                 string result = http.Post(api, post);
 
                 api = Url + "/StudentCenter/exam/Examlist.aspx";

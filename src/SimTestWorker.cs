@@ -383,12 +383,12 @@ namespace SimPressN5.html
                 HttpHelper httpHelper = new HttpHelper();
                 Dictionary<string, string> postdata = new Dictionary<string, string>();
 
-                int userID = 435;
+                int loginUserID = 435;
                 // The user id is 435 plus the digits after the first character, minus one: "s12"
                 // gives 446. This needs names of one letter followed by digits, mapped to
                 // consecutive ids.
-                userID = userID + Convert.ToInt32(strUserName.Substring(1)) - 1;
-                string retmsg = httpHelper.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + userID + "&ExamClient=3.0.1", postdata);//考生登陆
+                loginUserID = loginUserID + Convert.ToInt32(strUserName.Substring(1)) - 1;
+                string retmsg = httpHelper.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + loginUserID + "&ExamClient=3.0.1", postdata);//考生登陆
 
                 retmsg = httpHelper.Get(Url + "/StudentCenter/exam/Examlist.aspx");//刷新试题列表
 

@@ -79,7 +79,7 @@ namespace SimPressN5.html
                 string tmpUserNamePrefix = string.Empty;//考场号
                 int posNo1 = 0;//考试学生序号1
                 int posNo2 = 0;//考试学生序号2
-                int StudentNameFoldLen = 0;//编号数字长度
+                int numberLength = 0;//编号数字长度
 
                 //test08011~test08300
                 for (int i = 0; i < userName1.Length; i++)
@@ -90,7 +90,7 @@ namespace SimPressN5.html
                     if (userName1.Substring(0, i + 1) != userName2.Substring(0, i + 1) || i == userName1.Length - 1)
                     {
                         tmpUserNamePrefix = userName1.Substring(0, i);
-                        StudentNameFoldLen = userName1.Substring(i).Length;
+                        numberLength = userName1.Substring(i).Length;
                         posNo1 = Convert.ToInt32(userName1.Substring(i));
                         posNo2 = Convert.ToInt32(userName2.Substring(i));
                         break;
@@ -99,12 +99,12 @@ namespace SimPressN5.html
                 // If posNo1 is greater than posNo2, no names are added.
                 for (int j = posNo1; j <= posNo2; j++)
                 {
-                    string tmpFold = "";
+                    string numberFormat = "";
                     // Builds a format such as "000" so j keeps the original width: 11 becomes
                     // "011", giving test08011.
-                    for(int q=1;q<=StudentNameFoldLen;q++)
-                    { tmpFold += "0"; }
-                    StudentNameList.Add(tmpUserNamePrefix+j.ToString(tmpFold));
+                    for(int q=1;q<=numberLength;q++)
+                    { numberFormat += "0"; }
+                    StudentNameList.Add(tmpUserNamePrefix+j.ToString(numberFormat));
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace SimPressN5.html
                 html = http.Post(Url + "/StudentCenter/Exam/ajax/Paper.aspx", parameters);
 
                 //开始考试
-                int curProblemiD = 0;
+                int curProblemID = 0;
                 // Counts answered iterations. It drives the periodic polls below and is never
                 // reset inside this attempt.
                 int prohandletimes = 0;
@@ -236,14 +236,14 @@ namespace SimPressN5.html
                     parameters.Add("action", "getProblemDetails");
                     parameters.Add("arrangeID", Cur_TestArrangeID.ToString());
                     parameters.Add("index", string.Empty);
-                    parameters.Add("pID", curProblemiD.ToString());
+                    parameters.Add("pID", curProblemID.ToString());
                     parameters.Add("paperID", Cur_PaperID.ToString());
                     parameters.Add("userID", userID.ToString());
                     //Getproblem
                     html = http.Post(Url + "/StudentCenter/Exam/ajax/Problem.aspx", parameters);
                     if (string.IsNullOrEmpty(html))
                     {
-                        Console.WriteLine("学生" + userName + "GetProblem(" + curProblemiD + ") 失败！");
+                        Console.WriteLine("学生" + userName + "GetProblem(" + curProblemID + ") 失败！");
                     }
                     // A reply that is not JSON ends this worker outright. It is not retried like
                     // an exception is.
@@ -265,7 +265,7 @@ namespace SimPressN5.html
                     string curProgress =(string)problemObj.getAttribute("curProgress");
 
 
-                    curProblemiD =Convert.ToInt32(problemObj.getAttribute("pID"));
+                    curProblemID =Convert.ToInt32(problemObj.getAttribute("pID"));
 
                     // The notice is polled every 2nd iteration, the answer sheet every 5th and
                     // checkAnswer every 7th. All three fire on the first iteration because the
@@ -311,11 +311,11 @@ namespace SimPressN5.html
                         // A random option index in [0, arr.Count), sent as the main answer.
                         string answer = ra.Next(arr.Count).ToString();//随机回答
 
-                        string strAnswer = "[{\"problemID\":" + curProblemiD + ",\"main\":\"" + answer + "\",\"subs\":[],\"attachMents\":[],\"mark\":0,\"usedTime\":58}]";
+                        string strAnswer = "[{\"problemID\":" + curProblemID + ",\"main\":\"" + answer + "\",\"subs\":[],\"attachMents\":[],\"mark\":0,\"usedTime\":58}]";
 
                         parameters.Add("answer", strAnswer);
                         html = http.Post(Url + "/StudentCenter/Exam/ajax/Problem.aspx", parameters);
-                        Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "回答试题(" + curProgress + ")" + curProblemiD);
+                        Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "回答试题(" + curProgress + ")" + curProblemID);
                     }
                     prohandletimes++;
 
@@ -359,11 +359,11 @@ namespace SimPressN5.html
                     // pID 0 starts the walk over again after an extra think-time pause.
                     if (nextProblemId > 0)
                     {
-                        curProblemiD = nextProblemId;
+                        curProblemID = nextProblemId;
                     }
                     else
                     {
-                        curProblemiD = 0;
+                        curProblemID = 0;
                         sleepinterval = Interval * 500 + ra.Next(Interval * 1000);
                         System.Threading.Thread.Sleep(sleepinterval);
                     }
@@ -403,11 +403,11 @@ namespace SimPressN5.html
 
                 //将考生登陆考试系统
 
-                int userID = 435;
+                int loginUserID = 435;
                 // The id is derived from the digits after the first character of the name: "s12"
                 // gives 435 + 12 - 1 = 446. A non-numeric suffix throws.
-                userID = userID + Convert.ToInt32(userName.Substring(1)) - 1;
-                string html = http.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + userID + "&ExamClient=3.0.1", parameters);
+                loginUserID = loginUserID + Convert.ToInt32(userName.Substring(1)) - 1;
+                string html = http.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + loginUserID + "&ExamClient=3.0.1", parameters);
                 html = http.Get(Url + "/StudentCenter/exam/Examlist.aspx");
 
                 parameters = new Dictionary<string, string>();
@@ -418,9 +418,9 @@ namespace SimPressN5.html
                 parameters.Add("action", "getLoginUserInfo");
                 parameters.Add("type", "practice");
                 html = http.Post(Url + "/CommonCmp/Data/_User.aspx", parameters);
-                int userID2 = 0;
+                int userID = 0;
                 JsonObject json = (JsonObject)JsonTextParser.ParseText(html);
-                userID2 = Convert.ToInt32(json.getAttribute("userID"));
+                userID = Convert.ToInt32(json.getAttribute("userID"));
 
                 parameters = new Dictionary<string, string>();
                 html = http.Post(Url + "/StudentCenter/CommonCmp/Data/_Navigator.aspx", parameters);
@@ -448,7 +448,7 @@ namespace SimPressN5.html
                 parameters = new Dictionary<string, string>();
                 parameters.Add("arrangeID", Cur_TestArrangeID.ToString());
                 parameters.Add("paperID", Cur_PaperID.ToString());
-                parameters.Add("userID", userID2.ToString());
+                parameters.Add("userID", userID.ToString());
                 html = http.Post(Url + "/StudentCenter/Exam/SelectServer.aspx", parameters);
                 //Createtest
                 parameters = new Dictionary<string, string>();
@@ -462,7 +462,7 @@ namespace SimPressN5.html
                     html = http.Post(Url + "/StudentCenter/Exam/createtest.aspx", parameters);
                 }
 
-                Console.WriteLine("考生" + userID2 + "进入考试");
+                Console.WriteLine("考生" + userID + "进入考试");
 
 
                 html = http.Get(Url + "/StudentCenter/Exam/beforeTest.aspx");
@@ -487,7 +487,7 @@ namespace SimPressN5.html
                 html = http.Post(Url + "/StudentCenter/Exam/ajax/Paper.aspx", parameters);
 
                 //开始考试
-                int curProblemiD =0;
+                int curProblemID =0;
                 while (true)
                 {
 
@@ -496,14 +496,14 @@ namespace SimPressN5.html
                     parameters.Add("action", "getProblemDetails");
                     parameters.Add("arrangeID", Cur_TestArrangeID.ToString());
                     parameters.Add("index", string.Empty);
-                    parameters.Add("pID", curProblemiD.ToString());
+                    parameters.Add("pID", curProblemID.ToString());
                     parameters.Add("paperID", Cur_PaperID.ToString());
-                    parameters.Add("userID", userID2.ToString());
+                    parameters.Add("userID", userID.ToString());
                     
                     html = http.Post(Url + "/StudentCenter/Exam/ajax/Problem.aspx", parameters);
                     if (string.IsNullOrEmpty(html))
                     {
-                        Console.WriteLine("学生" + userName + "GetProblem(" + curProblemiD + ") 失败！");
+                        Console.WriteLine("学生" + userName + "GetProblem(" + curProblemID + ") 失败！");
                     }
 
                     JsonObject problemObj = (JsonObject)JsonTextParser.ParseText(html);
@@ -514,7 +514,7 @@ namespace SimPressN5.html
                     if (subs.StartsWith("["))
                         arr = (JsonArray)JsonTextParser.ParseText(subs);
                     string curProgress = (string)problemObj.getAttribute("curProgress");
-                    curProblemiD = Convert.ToInt32(problemObj.getAttribute("pID"));
+                    curProblemID = Convert.ToInt32(problemObj.getAttribute("pID"));
 
 
                     //getAnswer
@@ -522,9 +522,9 @@ namespace SimPressN5.html
                     parameters.Add("action", "getUserAnswer");
                     parameters.Add("arrangeID", Cur_TestArrangeID.ToString());
                     parameters.Add("index", string.Empty);
-                    parameters.Add("pID", curProblemiD.ToString());
+                    parameters.Add("pID", curProblemID.ToString());
                     parameters.Add("paperID", Cur_PaperID.ToString());
-                    parameters.Add("userID", userID2.ToString());
+                    parameters.Add("userID", userID.ToString());
                     html = http.Post(Url + "/StudentCenter/Exam/ajax/Problem.aspx", parameters);
 
                     // Fixed think time of 2000 to 3999 ms, independent of Interval.
@@ -533,10 +533,10 @@ namespace SimPressN5.html
                     parameters = new Dictionary<string, string>();
                     parameters.Add("action", "saveAnswer");
                     string answer = ra.Next(arr.Count).ToString();//随机回答
-                    string strAnswer = "[{\"problemID\":" + curProblemiD + ",\"main\":\"" + answer + "\",\"subs\":[],\"attachMents\":[],\"mark\":0,\"usedTime\":58}]";
+                    string strAnswer = "[{\"problemID\":" + curProblemID + ",\"main\":\"" + answer + "\",\"subs\":[],\"attachMents\":[],\"mark\":0,\"usedTime\":58}]";
                     parameters.Add("answer", strAnswer);
                     html = http.Post(Url + "/StudentCenter/Exam/ajax/Problem.aspx", parameters);
-                    Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "回答试题(" + curProgress + ")" + curProblemiD);
+                    Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "回答试题(" + curProgress + ")" + curProblemID);
 
 
                     // Like StartSimTest, the paper is submitted once; then the walk ends.
@@ -568,11 +568,11 @@ namespace SimPressN5.html
                     if (nextProblemId > 0)
                     {
 
-                        curProblemiD = nextProblemId;
+                        curProblemID = nextProblemId;
                     }
                     else
                     {
-                        curProblemiD = 0;
+                        curProblemID = 0;
                         // Pauses 5 seconds before walking the paper again from pID 0.
                         System.Threading.Thread.Sleep(5000);
                     }
