@@ -149,10 +149,7 @@ namespace SimPressN5.html
                     Console.WriteLine("考生" + userName + "开始登陆");
                     HttpHelper http = new HttpHelper();
                     Dictionary<string, string> post = new Dictionary<string, string>();
-                    string api = "";
-
-
-                    api = Url + "/MobileExam/handler/reg.ashx";
+                    string api = Url + "/MobileExam/handler/reg.ashx";
                     post = new Dictionary<string, string>();
                     post.Add("action", "isOpenUserReg");
                     // The reply is not read; the call only makes the same request as the app does
@@ -347,9 +344,8 @@ namespace SimPressN5.html
                 catch (Exception ex)
                 {
                     Console.WriteLine("出错:" + ex.Message);
-                    Logger.Log(Logger.LEVEL.ERROR, "[" + userName + "]StartSimTest出错", (ex.Message + "\n" + ex.StackTrace));
-                    int sTime = 2500 + (new Random(Guid.NewGuid().GetHashCode())).Next(5000);
-                    Thread.Sleep(sTime);
+                    Logger.Log(Logger.LEVEL.ERROR, "[" + userName + "]StartSimTest出错", ex.Message + "\n" + ex.StackTrace);
+                    Thread.Sleep(2500 + new Random(Guid.NewGuid().GetHashCode()).Next(5000));
                     continue;
                 }
                 // Reached only when the flow finishes without an exception; it ends the retry
@@ -372,11 +368,10 @@ namespace SimPressN5.html
                 HttpHelper http = new HttpHelper();
                 Dictionary<string, string> post = new Dictionary<string, string>();
 
-                int loginUserID = 435;
                 // The user ID sent is 435 plus the number after the first character of the name,
                 // minus one. "s005" gives 439. Names whose text after the first character is not a
                 // number throw here.
-                loginUserID = loginUserID + Convert.ToInt32(userName.Substring(1)) - 1;
+                int loginUserID = 435 + Convert.ToInt32(userName.Substring(1)) - 1;
                 string api = Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + loginUserID + "&ExamClient=3.0.1";
                 string result = http.Post(api, post);
 
@@ -392,9 +387,8 @@ namespace SimPressN5.html
                 post.Add("action", "getLoginUserInfo");
                 post.Add("type", "practice");
                 result = http.Post(api, post);
-                int userID = 0;
                 JsonObject obj = (JsonObject)JsonTextParser.ParseText(result);
-                userID = Convert.ToInt32(obj.getAttribute("userID"));
+                int userID = Convert.ToInt32(obj.getAttribute("userID"));
 
                 api = Url + "/StudentCenter/CommonCmp/Data/_Navigator.aspx";
                 post = new Dictionary<string, string>();
@@ -567,7 +561,7 @@ namespace SimPressN5.html
             catch (Exception ex)
             {
                 Console.WriteLine("出错:" + ex.Message);
-                Logger.Log(Logger.LEVEL.ERROR, "", (ex.Message + "\n" + ex.StackTrace));
+                Logger.Log(Logger.LEVEL.ERROR, "", ex.Message + "\n" + ex.StackTrace);
             }
         }
 

@@ -142,8 +142,6 @@ namespace SimPressN5.html
                     Console.WriteLine("考生" + strUserName + "开始登陆");
                     HttpHelper httpHelper = new HttpHelper();
                     Dictionary<string, string> postdata = new Dictionary<string, string>();
-
-                    postdata = new Dictionary<string, string>();
                     // The password sent is the user name itself, so the accounts must be created
                     // with matching passwords.
                     string retmsg = httpHelper.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserName=" + strUserName + "&Password=" + strUserName + "&ExamClient=3.0.5", postdata);//考生登陆
@@ -152,11 +150,10 @@ namespace SimPressN5.html
                     postdata.Add("action", "getLoginUserInfo");
                     postdata.Add("type", "practice");
                     retmsg = httpHelper.Post(Url + "/CommonCmp/Data/_User.aspx", postdata);
-                    int userId = 0;
                     // The numeric userID from the session is needed for SelectServer and every
                     // problem request below.
                     JsonObject obj = (JsonObject)JsonTextParser.ParseText(retmsg);
-                    userId = Convert.ToInt32(obj.getAttribute("userID"));
+                    int userId = Convert.ToInt32(obj.getAttribute("userID"));
 
                     System.Threading.Thread.Sleep(50);
                     // The random query value makes each list request unique.
@@ -334,7 +331,7 @@ namespace SimPressN5.html
 
                             // Blocks this thread on console input after submitting, then ends this
                             // student's worker.
-                            string end = Console.ReadLine();
+                            Console.ReadLine();
                             return;
 
                             #endregion
@@ -383,11 +380,10 @@ namespace SimPressN5.html
                 HttpHelper httpHelper = new HttpHelper();
                 Dictionary<string, string> postdata = new Dictionary<string, string>();
 
-                int loginUserID = 435;
                 // The user id is 435 plus the digits after the first character, minus one: "s12"
                 // gives 446. This needs names of one letter followed by digits, mapped to
                 // consecutive ids.
-                loginUserID = loginUserID + Convert.ToInt32(strUserName.Substring(1)) - 1;
+                int loginUserID = 435 + Convert.ToInt32(strUserName.Substring(1)) - 1;
                 string retmsg = httpHelper.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + loginUserID + "&ExamClient=3.0.1", postdata);//考生登陆
 
                 retmsg = httpHelper.Get(Url + "/StudentCenter/exam/Examlist.aspx");//刷新试题列表
@@ -399,9 +395,8 @@ namespace SimPressN5.html
                 postdata.Add("action", "getLoginUserInfo");
                 postdata.Add("type", "practice");
                 retmsg = httpHelper.Post(Url + "/CommonCmp/Data/_User.aspx", postdata);
-                int userId = 0;
                 JsonObject obj = (JsonObject)JsonTextParser.ParseText(retmsg);
-                userId = Convert.ToInt32(obj.getAttribute("userID"));
+                int userId = Convert.ToInt32(obj.getAttribute("userID"));
 
                 postdata = new Dictionary<string, string>();
                 retmsg = httpHelper.Post(Url + "/StudentCenter/CommonCmp/Data/_Navigator.aspx", postdata);

@@ -136,7 +136,6 @@ namespace SimPressN5.html
                 HttpHelper http = new HttpHelper();
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 //将考生登陆考试系统
-                parameters = new Dictionary<string, string>();
                 // The user name is also sent as the password.
                 string html = http.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserName=" + userName + "&Password=" + userName+"&ExamClient=3.0.5", parameters);
                 System.Threading.Thread.Sleep(50);
@@ -146,15 +145,14 @@ namespace SimPressN5.html
                 parameters.Add("action", "getLoginUserInfo");
                 parameters.Add("type", "practice");
                 html = http.Post(Url + "/CommonCmp/Data/_User.aspx", parameters);
-                int userID = 0;
                 JsonObject json = (JsonObject)JsonTextParser.ParseText(html);
-                userID = Convert.ToInt32(json.getAttribute("userID"));
+                int userID = Convert.ToInt32(json.getAttribute("userID"));
 
                 System.Threading.Thread.Sleep(50);
 
                 //获取当前考生待考列表
 
-                html = http.Get(Url + "/StudentCenter/Exam/Examlist.aspx?" + new Random().NextDouble().ToString());
+                html = http.Get(Url + "/StudentCenter/Exam/Examlist.aspx?" + new Random().NextDouble());
 
                 // Only the first StartExam(paperId,arrangeId) call on the exam list page is used.
                 // With no match the groups are empty and Convert.ToInt32 throws, which sends the
@@ -350,7 +348,7 @@ namespace SimPressN5.html
                         Console.WriteLine("[" + DateTime.Now.ToString() + "]考生" + userName + "成功交卷！");
                         // Blocks this thread on console input after submitting, then ends this
                         // candidate's worker.
-                        string writeline = Console.ReadLine();
+                        Console.ReadLine();
                         return;
                     }
 
@@ -374,10 +372,8 @@ namespace SimPressN5.html
                 {
                     Console.WriteLine("出错:" + ex.Message);
                     Nature.Common.Logger.Log(Logger.LEVEL.ERROR, "[" + userName + "]StartSimTest出错", ex.Message + "\n" + ex.StackTrace);
-                    Random ra = new Random(Guid.NewGuid().GetHashCode());
                     // Backs off 2500 to 7499 ms before the outer loop logs in again.
-                    int sleepinterval = 2500 + ra.Next(5000);
-                    System.Threading.Thread.Sleep(sleepinterval);
+                    System.Threading.Thread.Sleep(2500 + new Random(Guid.NewGuid().GetHashCode()).Next(5000));
                 }
             }
         }
@@ -403,10 +399,9 @@ namespace SimPressN5.html
 
                 //将考生登陆考试系统
 
-                int loginUserID = 435;
                 // The id is derived from the digits after the first character of the name: "s12"
                 // gives 435 + 12 - 1 = 446. A non-numeric suffix throws.
-                loginUserID = loginUserID + Convert.ToInt32(userName.Substring(1)) - 1;
+                int loginUserID = 435 + Convert.ToInt32(userName.Substring(1)) - 1;
                 string html = http.Post(Url + "/StudentCenter/EnterFromClient.aspx?UserID=" + loginUserID + "&ExamClient=3.0.1", parameters);
                 html = http.Get(Url + "/StudentCenter/exam/Examlist.aspx");
 
@@ -418,9 +413,8 @@ namespace SimPressN5.html
                 parameters.Add("action", "getLoginUserInfo");
                 parameters.Add("type", "practice");
                 html = http.Post(Url + "/CommonCmp/Data/_User.aspx", parameters);
-                int userID = 0;
                 JsonObject json = (JsonObject)JsonTextParser.ParseText(html);
-                userID = Convert.ToInt32(json.getAttribute("userID"));
+                int userID = Convert.ToInt32(json.getAttribute("userID"));
 
                 parameters = new Dictionary<string, string>();
                 html = http.Post(Url + "/StudentCenter/CommonCmp/Data/_Navigator.aspx", parameters);
